@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using ProjectSlemSetup;
 
 namespace ProjectSlemSetup {
     internal static class Program {

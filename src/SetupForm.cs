@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
-using ProjectSlemSetup;
 
 namespace ProjectSlemSetup {
     internal class SetupForm : Form {
